@@ -134,8 +134,8 @@ namespace App.Controller
 
                 theForm.addEditDelDetail.BindingManager = theForm.DetailBindingManager;
 
-                theForm.BindingManager.DefaultTransactionState = TransactionStateKind.View;
-                theForm.DetailBindingManager.DefaultTransactionState = TransactionStateKind.View;
+                theForm.BindingManager.DefaultTransactionState = InitialTransactionStateKind;
+                theForm.DetailBindingManager.DefaultTransactionState = InitialTransactionStateKind;
 
                 theForm.GeoTblKind.Focus();
 
